@@ -37,7 +37,18 @@ static class Host
         return screen.ToString();
     }
 
+    /// <summary>
+    /// The Game scene after its load fade, with the floor built.
+    /// </summary>
+    public static void game()
+    {
+        boot(2);
+        Engine.frames(250);
+    }
+
     public static string scene => SceneManager.GetActiveScene().name;
+
+    public static Transform hero => GameObject.Find("hero1").transform;
 
     public static T find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 }

@@ -146,8 +146,8 @@ namespace UnityEngine
         public const float Rad2Deg = (float)(180 / Math.PI);
 
         public static float Abs(float f) => Math.Abs(f);
-        public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
-        public static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+        public static float Clamp01(float value) => Clamp(value, 0, 1);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     }

@@ -24,6 +24,7 @@ namespace UnityEngine.Tilemaps
     {
         internal Dictionary<Vector3Int, TileBase> cells = new Dictionary<Vector3Int, TileBase>();
         public Color color = Color.white;
+        [NonSerialized] internal int version;
 
         public TileBase GetTile(Vector3Int position) => cells.TryGetValue(position, out TileBase tile) ? tile : null;
 
@@ -33,9 +34,14 @@ namespace UnityEngine.Tilemaps
         {
             if (tile == null) cells.Remove(position);
             else cells[position] = tile;
+            version++;
         }
 
-        public void ClearAllTiles() => cells.Clear();
+        public void ClearAllTiles()
+        {
+            cells.Clear();
+            version++;
+        }
 
         public Vector3Int WorldToCell(Vector3 position)
         {
