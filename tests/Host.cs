@@ -1,5 +1,7 @@
 // Runs the start's scenes in the engine stand-in: typed commands in, the printed screen out.
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -38,17 +40,53 @@ static class Host
     }
 
     /// <summary>
-    /// The Game scene after its load fade, with the floor built.
+    /// The Game scene after its load fade, with the floor built; tuning set before it is built.
     /// </summary>
-    public static void game()
+    public static void game(System.Action<LevelInfo> tune = null)
     {
         boot(2);
+        tune?.Invoke(LevelInfo.Instance);
         Engine.frames(250);
     }
 
     public static string scene => SceneManager.GetActiveScene().name;
 
     public static Transform hero => GameObject.Find("hero1").transform;
+
+    public static GameObject room(int index) => GameObject.FindGameObjectWithTag("Rooms").GetComponent<RoomTemplates>().rooms[index];
+
+    // The first room past the entry that holds no exit.
+    public static GameObject battleRoom => GameObject.FindGameObjectWithTag("Rooms").GetComponent<RoomTemplates>().rooms.Skip(1).First(r => !hidden<bool>(r.GetComponent<RoomManager>(), "hasExit"));
+
+    /// <summary>
+    /// Puts the player into a battle room of a floor whose fights hold one enemy of the kind
+    /// given by its index in LevelInfo's enemy prefabs, and no barrels.
+    /// </summary>
+    public static Enemy fight(int kind, float sight, Vector3 at)
+    {
+        game(info =>
+        {
+            info.enemyPrefabs = new[] { info.enemyPrefabs[kind] };
+            info.enemySpawnFactor = 0;
+            info.barrelSpawnFactor = 0;
+            info.enemySight = sight;
+        });
+        hero.GetComponent<PlayerController>().changePos(battleRoom.transform.position + at);
+        Engine.frames(2);
+        return battleRoom.transform.Find("BattleGround").Cast<Transform>().Select(t => t.GetComponent<Enemy>()).Single(e => e != null);
+    }
+
+    /// <summary>
+    /// A private or protected field of the game's, for state no member shows.
+    /// </summary>
+    public static T hidden<T>(object target, string name)
+    {
+        for (System.Type t = target.GetType(); ; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return (T)f.GetValue(target);
+        }
+    }
 
     public static T find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 }
