@@ -284,7 +284,7 @@ public class Abilities : MonoBehaviour
                 }
             }
             safety--;
-            adjustedPos -= diff.normalized / 3;
+            if (!validBlinkPos) adjustedPos -= diff.normalized / 3;
         }
 
         // Blinking into a corridor is refused during a fight; force is still spent and the effect

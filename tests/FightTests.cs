@@ -17,22 +17,6 @@ public class FightTests
 
     static IEnumerable<Transform> doors(GameObject room) => room.transform.Cast<Transform>().Where(t => t.tag == "Door");
 
-    static void waitFor(System.Func<bool> done)
-    {
-        for (int i = 0; i < 500 && !done(); i++) Host.run("wait 1");
-        Assert.True(done());
-    }
-
-    // A pooled bullet fired at the target from a unit away, as the shooters spawn them.
-    public static void fire(string pool, Vector3 target, Vector2 from)
-    {
-        Vector2 d = (Vector2)target - from;
-        BulletPool.Instance.spawnFromPool(pool, from, 12, new Quaternion { eulerAngles = new Vector3(0, 0, Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg - 90) });
-        Host.run("wait 3");
-    }
-
-    public static void fireAt(string pool, Transform target) => fire(pool, target.position, target.position + new Vector3(-1, 0, 0));
-
     [Fact]
     public void enteringARoomShutsItsDoorsForAFightAndClearingItOpensThemASecondLater()
     {
@@ -118,7 +102,7 @@ public class FightTests
         Host.run("wait 60");
         Assert.Equal("CHASE", state(enemy));
         player.changePos(Host.battleRoom.transform.position + new Vector3(12.5f, 5.5f, 0));
-        waitFor(() => state(enemy) == "ALERT");
+        Host.waitFor(() => state(enemy) == "ALERT");
         Host.run("wait 55");
         Assert.Equal("PATROL", state(enemy));
 
@@ -132,14 +116,14 @@ public class FightTests
         foreach (var (kind, low, high) in new[] { (0, 1, 2), (2, 5, 6), (1, 6, 6) })
         {
             Enemy enemy = Host.fight(kind, 12, inside);
-            waitFor(() => state(enemy) == "CHASE");
+            Host.waitFor(() => state(enemy) == "CHASE");
             int shots = Regex.Matches(Host.run("wait 50\nshow"), "enemyLaser").Count;
             Assert.InRange(shots, low, high);
             Assert.Equal(shots, BulletPool.Instance.poolDict["EnemyBullet"].Count(b => ((Vector2)b.transform.position).magnitude > 0));
         }
 
         Enemy baton = Host.fight(3, 12, inside);
-        waitFor(() => LevelInfo.Instance.getPlayerHealth() < 10);
+        Host.waitFor(() => LevelInfo.Instance.getPlayerHealth() < 10);
         Assert.Contains("batonSwing", Host.run("show"));
         Assert.InRange((baton.transform.position - Host.hero.position).magnitude, 0, 2);
     }
@@ -151,7 +135,7 @@ public class FightTests
         LevelInfo info = LevelInfo.Instance;
         info.useForce(50);
         Vector3 before = enemy.transform.position;
-        fireAt("PlayerBullet", enemy.transform);
+        Host.fireAt("PlayerBullet", enemy.transform);
         Assert.Equal(2, health(enemy));
         Assert.Equal(53, info.getForceBar());
         Assert.True(Host.hidden<bool>(enemy, "dying"));
@@ -160,9 +144,9 @@ public class FightTests
         Host.run("wait 11");
         Assert.False(Host.hidden<bool>(enemy, "dying"));
 
-        fireAt("PlayerBullet", enemy.transform);
+        Host.fireAt("PlayerBullet", enemy.transform);
         Host.run("wait 11");
-        fireAt("PlayerBullet", enemy.transform);
+        Host.fireAt("PlayerBullet", enemy.transform);
         Assert.Equal(0, health(enemy));
         Assert.Equal(64, info.getForceBar());
         Assert.Equal("st_dying", enemy.GetComponent<Animator>().state);
@@ -219,9 +203,9 @@ public class FightTests
         Assert.True(barrels.Length >= 2);
         var field = room.transform.Find("BattleGround").GetComponent<BattleGround>();
 
-        for (int hit = 0; hit < 5; hit++) fireAt("PlayerBullet", barrels[0].transform);
+        for (int hit = 0; hit < 5; hit++) Host.fireAt("PlayerBullet", barrels[0].transform);
         Assert.True(barrels[0] != null);
-        fireAt("PlayerBullet", barrels[0].transform);
+        Host.fireAt("PlayerBullet", barrels[0].transform);
         Assert.True(barrels[0] == null);
         Assert.DoesNotContain(barrels[0].gameObject, Host.hidden<List<GameObject>>(field, "barrels"));
 
@@ -238,7 +222,7 @@ public class FightTests
         LevelInfo info = LevelInfo.Instance;
         Transform hero = Host.hero;
         var noise = GameObject.Find("Virtual Camera").GetComponent<Cinemachine.CinemachineBasicMultiChannelPerlin>();
-        fireAt("EnemyBullet", hero);
+        Host.fireAt("EnemyBullet", hero);
         Assert.Equal(9, info.getPlayerHealth());
         Assert.Contains("image Heart: half", Host.run("show"));
         Assert.Equal(2, noise.m_AmplitudeGain);
@@ -248,21 +232,21 @@ public class FightTests
         Assert.Contains(1f, seen);
         Host.run("wait 6");
         Assert.Equal(0, noise.m_AmplitudeGain);
-        fireAt("EnemyBullet", hero);
+        Host.fireAt("EnemyBullet", hero);
         Assert.Equal(9, info.getPlayerHealth());
 
         Host.run("wait 80");
         hero.GetComponent<PlayerController>().vanish(1);
-        fireAt("EnemyBullet", hero);
+        Host.fireAt("EnemyBullet", hero);
         Assert.Equal(9, info.getPlayerHealth());
 
         while (info.getPlayerHealth() > 1)
         {
             Host.run("wait 80");
-            fireAt("EnemyBullet", hero);
+            Host.fireAt("EnemyBullet", hero);
         }
         Host.run("wait 80");
-        fireAt("EnemyBullet", hero);
+        Host.fireAt("EnemyBullet", hero);
         Assert.Equal(0, info.getPlayerHealth());
         Assert.Equal(0, Time.timeScale);
         Host.run("wait 60");
@@ -291,11 +275,11 @@ public class FightTests
 
         for (int hit = 0; hit < 5; hit++)
         {
-            fireAt("PlayerBullet", boss.transform);
+            Host.fireAt("PlayerBullet", boss.transform);
             Host.run("wait 10");
         }
         Assert.Equal(1, health(boss));
-        fireAt("PlayerBullet", boss.transform);
+        Host.fireAt("PlayerBullet", boss.transform);
         Assert.Equal("st_dying", boss.GetComponent<Animator>().state);
         Host.run("wait 40");
         Assert.True(boss == null);

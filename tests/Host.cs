@@ -76,6 +76,19 @@ static class Host
         return battleRoom.transform.Find("BattleGround").Cast<Transform>().Select(t => t.GetComponent<Enemy>()).Single(e => e != null);
     }
 
+    public static void waitFor(System.Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++) Engine.frames(1);
+        Assert.True(done());
+    }
+
+    // A pooled bullet fired at the target from a unit to its left, as the shooters spawn them.
+    public static void fireAt(string pool, Transform target)
+    {
+        BulletPool.Instance.spawnFromPool(pool, target.position + new Vector3(-1, 0, 0), 12, new Quaternion { eulerAngles = new Vector3(0, 0, -90) });
+        Engine.frames(3);
+    }
+
     /// <summary>
     /// A private or protected field of the game's, for state no member shows.
     /// </summary>
