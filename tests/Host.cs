@@ -18,7 +18,7 @@ static class Host
         Random.InitState(3);
         Scenes.register();
         screen = new StringWriter();
-        Engine.output = screen;
+        System.Console.SetOut(screen);
         Engine.start(0);
         if (scene != 0) load(scene);
     }
@@ -26,7 +26,7 @@ static class Host
     public static void load(int scene)
     {
         SceneManager.LoadScene(scene);
-        Engine.frames(1);
+        wait(1);
     }
 
     /// <summary>
@@ -46,8 +46,10 @@ static class Host
     {
         boot(2);
         tune?.Invoke(LevelInfo.Instance);
-        Engine.frames(250);
+        wait(250);
     }
+
+    static void wait(int frames) => Engine.run(new StringReader("wait " + frames));
 
     public static string scene => SceneManager.GetActiveScene().name;
 
@@ -72,13 +74,13 @@ static class Host
             info.enemySight = sight;
         });
         hero.GetComponent<PlayerController>().changePos(battleRoom.transform.position + at);
-        Engine.frames(2);
+        wait(2);
         return battleRoom.transform.Find("BattleGround").Cast<Transform>().Select(t => t.GetComponent<Enemy>()).Single(e => e != null);
     }
 
     public static void waitFor(System.Func<bool> done)
     {
-        for (int i = 0; i < 500 && !done(); i++) Engine.frames(1);
+        for (int i = 0; i < 500 && !done(); i++) wait(1);
         Assert.True(done());
     }
 
@@ -86,7 +88,7 @@ static class Host
     public static void fireAt(string pool, Transform target)
     {
         BulletPool.Instance.spawnFromPool(pool, target.position + new Vector3(-1, 0, 0), 12, new Quaternion { eulerAngles = new Vector3(0, 0, -90) });
-        Engine.frames(3);
+        wait(3);
     }
 
     /// <summary>

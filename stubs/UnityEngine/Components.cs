@@ -82,8 +82,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Engine.output.WriteLine(message);
-        public static void LogError(object message) => Engine.output.WriteLine("error: " + message);
+        public static void Log(object message) => Console.WriteLine(message);
+        public static void LogError(object message) => Console.WriteLine("error: " + message);
     }
 
     public class WaitForSeconds

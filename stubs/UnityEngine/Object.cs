@@ -203,13 +203,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A UI element's rectangle; stretched along x when anchorMax.x is past anchorMin.x.
+    /// A UI element's rectangle; stretched along its parent's width when anchorMax.x is past 0.
     /// </summary>
     public class RectTransform : Transform
     {
-        public Vector2 sizeDelta, anchoredPosition, offsetMax, anchorMin, anchorMax;
+        public Vector2 sizeDelta, anchoredPosition, offsetMax, anchorMax;
 
-        public Rect rect => new Rect(0, 0, anchorMax.x > anchorMin.x && parent is RectTransform p
-            ? p.rect.width * (anchorMax.x - anchorMin.x) + offsetMax.x : sizeDelta.x, sizeDelta.y);
+        public Rect rect => new Rect(0, 0, anchorMax.x > 0 && parent is RectTransform p ? p.rect.width * anchorMax.x + offsetMax.x : sizeDelta.x, sizeDelta.y);
     }
 }
