@@ -52,7 +52,7 @@ namespace UnityEngine
         public int layer;
         [NonSerialized] public Transform transform;
         [NonSerialized] internal List<Component> components = new List<Component>();
-        [NonSerialized] internal bool active = true, kept, prefab;
+        [NonSerialized] internal bool active = true, kept;
 
         public GameObject(string name, params Type[] types)
         {
@@ -76,10 +76,10 @@ namespace UnityEngine
         }
 
         // Scripts added while the game runs wake at once; those of a scene being built wake after it.
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             Component component = attach(type);
-            if (!Engine.building && !prefab) Engine.send(component, "Awake");
+            if (!Engine.building) Engine.send(component, "Awake");
             return component;
         }
 
