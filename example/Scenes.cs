@@ -303,14 +303,17 @@ public static class Scenes
         return root;
     }
 
-    // The boss room: its tilemap carries the BattleGround, and the Boss is its child.
+    // The boss room: the root's tilemap is the floor and walls; a child tilemap painted the same
+    // way carries the BattleGround, which reads its parent when it wakes, and the Boss is its child.
     static GameObject bossRoom(GameObject flash, GameObject alert)
     {
-        var root = new GameObject("BossRoom", typeof(Tilemap), typeof(TilemapCollider2D), typeof(BattleGround)) { tag = "Map" };
+        var root = new GameObject("BossRoom", typeof(Tilemap), typeof(TilemapCollider2D)) { tag = "Map" };
         paint(root.GetComponent<Tilemap>(), null);
+        var field = child("BattleGround", root.transform, typeof(Tilemap), typeof(BattleGround));
+        paint(field.GetComponent<Tilemap>(), null);
         GameObject boss = enemy<Boss>('B', flash, alert);
         boss.tag = "Boss";
-        boss.transform.SetParent(root.transform);
+        boss.transform.SetParent(field.transform);
         boss.transform.localPosition = new Vector3(0.5f, 6.5f, 0);
         Engine.prefab(root);
         return root;

@@ -267,7 +267,7 @@ public class FightTests
     {
         Host.boot(2);
         LevelInfo.Instance.bossFloor = 1;
-        Host.run("wait 500\nshow");
+        Assert.DoesNotContain("Exception", Host.run("wait 500\nshow"));
         Boss boss = GameObject.FindGameObjectWithTag("Boss").GetComponent<Boss>();
         Assert.InRange((boss.transform.position - Host.hero.position).magnitude, 3.2f, 3.6f);
         Assert.Equal(Vector2.zero, boss.GetComponent<Rigidbody2D>().velocity);

@@ -26,7 +26,7 @@ public class HudTests
         takeExit();
         Transform bossRoom = Assert.Single(GameObject.Find("Grid").transform.Cast<Transform>());
         Assert.Equal("BossRoom(Clone)", bossRoom.name);
-        Assert.Equal("Boss", bossRoom.Find("Boss").tag);
+        Assert.Equal("Boss", bossRoom.Find("BattleGround").Find("Boss").tag);
     }
 
     [Fact]
