@@ -69,12 +69,11 @@ public class BatonTrooper : Enemy
         }
         // Swings only within 2 units with the player directly in sight, unlike ranged troopers,
         // which fire whenever the cooldown allows.
-        if (Time.time >= nextFireTime && sight.distance < 2f && sight.collider.gameObject.tag == "Player") {
+        if (Time.time >= nextFireTime && sight.distance < 2f && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             shoot();
             nextFireTime = Time.time + 1 / levelInfo.getEnemyFireRate();
         }
-        // If the ray hits no collider, sight.collider is null and this line throws.
-        if (sight.collider.gameObject.tag == "Map") {
+        if (sight.collider != null && sight.collider.gameObject.tag == "Map") {
             state = "ALERT";
             nextAlertTime = alertTime + Time.time;
         }

@@ -109,7 +109,7 @@ public class Boss : Enemy
     protected override void checkLocation() {
         // Boss reads the Tilemap from its direct parent, while Enemy looks one level higher.
         Tilemap map = transform.parent.GetComponent<Tilemap>();
-        if(map.GetTile(map.WorldToCell(enemy.transform.position)).name != levelInfo.getFloorTile().name && map.GetTile(map.WorldToCell(enemy.transform.position)).name != levelInfo.getExitTile().name) {
+        if(map.GetTile(map.WorldToCell(enemy.transform.position))?.name != levelInfo.getFloorTile().name && map.GetTile(map.WorldToCell(enemy.transform.position))?.name != levelInfo.getExitTile().name) {
             // Leaving floor or exit tiles kills the boss outright, with no health check and no
             // removal from the BattleGround.
             Destroy(gameObject, 0.8f);

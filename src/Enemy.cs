@@ -133,8 +133,8 @@ public abstract class Enemy : MonoBehaviour
         }
 
         // A wall blocking the line of sight sends it to ALERT for alertTime (1 s) before deciding
-        // again; a ray that hits nothing throws here.
-        if (sight.collider.gameObject.tag == "Map") {
+        // again.
+        if (sight.collider != null && sight.collider.gameObject.tag == "Map") {
             state = "ALERT";
             nextAlertTime = alertTime + Time.time;
         }
@@ -147,7 +147,7 @@ public abstract class Enemy : MonoBehaviour
         changeFaceDir(angle);
         enemy.velocity = new Vector2(0f, 0f);
         if (Time.time > nextAlertTime) {
-            if (sight.collider.gameObject.tag == "Map") {
+            if (sight.collider != null && sight.collider.gameObject.tag == "Map") {
                 state = "PATROL";
             } else {
                 state = "CHASE";
@@ -350,7 +350,7 @@ public abstract class Enemy : MonoBehaviour
     protected virtual void checkLocation() {
         // Enemies expect the Tilemap on their grandparent, with the BattleGround between them.
         Tilemap map = transform.parent.parent.GetComponent<Tilemap>();
-        if(map.GetTile(map.WorldToCell(enemy.transform.position)).name != levelInfo.getFloorTile().name && map.GetTile(map.WorldToCell(enemy.transform.position)).name != levelInfo.getExitTile().name) {
+        if(map.GetTile(map.WorldToCell(enemy.transform.position))?.name != levelInfo.getFloorTile().name && map.GetTile(map.WorldToCell(enemy.transform.position))?.name != levelInfo.getExitTile().name) {
             // health + 1 guarantees a kill through the normal death path.
             getHit(health + 1);
         }

@@ -185,6 +185,12 @@ public class FightTests
         Host.run("wait 2");
         Assert.Equal("st_dying", enemy.GetComponent<Animator>().state);
         Assert.True(health(enemy) < 0);
+
+        // Past the wall, on a cell where the room holds no tile at all.
+        enemy = Host.fight(0, 0.1f, inside);
+        enemy.transform.position = room + new Vector3(-12.5f, -5.5f, 0);
+        Host.run("wait 2");
+        Assert.Equal("st_dying", enemy.GetComponent<Animator>().state);
     }
 
     [Fact]
