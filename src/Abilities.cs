@@ -48,7 +48,7 @@ public class Abilities : MonoBehaviour
         secondaryCd = 1f;
         nextSecondary = 0f;
 
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
     }
 
     void Update()

@@ -62,7 +62,7 @@ public class BattleGround : MonoBehaviour
         yMin = -transform.localScale.y / 2 + transform.localPosition.y + 2;
         yMax = transform.localScale.y / 2 + transform.localPosition.y - 2;
 
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
         player = GameObject.FindGameObjectWithTag("Player").GetComponent<Rigidbody2D>();
 
         floorTile = levelInfo.getFloorTile();

@@ -29,7 +29,7 @@ public class Corridor : MonoBehaviour
     {
         templates = GameObject.FindGameObjectWithTag("Rooms").GetComponent<RoomTemplates>();
 
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
         wall = levelInfo.getWallTile();
         floor = levelInfo.getFloorTile();
         minimapTile = levelInfo.getMinimapTile();

@@ -28,7 +28,7 @@ public class ForceBar : MonoBehaviour {
         origColor = fillImage.color;
         barColor = barImage.color;
 
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
         barSize = GetComponent<RectTransform>().rect.width;
         currForce = levelInfo.getForceBar();
         maxForce = levelInfo.getMaxForceBar();

@@ -15,7 +15,7 @@ public class HealthBar : MonoBehaviour {
 
     // Start is called before the first frame update
     void Start(){
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
         currHealth = levelInfo.getPlayerHealth();
         maxHealth = levelInfo.getMaxPlayerHealth();
         

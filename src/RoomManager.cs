@@ -64,7 +64,7 @@ public class RoomManager : MonoBehaviour
         // are queued.
         template.addRoom(gameObject);
 
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
 
         hasExit = false;
 

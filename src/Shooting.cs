@@ -29,7 +29,7 @@ public class Shooting : MonoBehaviour
         bulletPool = BulletPool.Instance;
 
         playerController = GetComponent<PlayerController>();
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
 
         blasterAnimator = transform.Find("FireObject").Find("Weapon").GetComponent<Animator>();
     }

@@ -9,7 +9,7 @@ public class StatusBar : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        levelInfo = GameObject.FindGameObjectWithTag("LevelInfo").GetComponent<LevelInfo>();
+        levelInfo = LevelInfo.Instance;
         text = GetComponent<Text>();
     }
 
