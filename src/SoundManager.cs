@@ -103,7 +103,7 @@ public class SoundManager : MonoBehaviour
 
     /// <summary>
     /// Ramps volume up over length*40 frames and down over length*20 frames; the speed depends on
-    /// frame rate, not clip time.
+    /// frame rate, not clip time, so the ramp stops once the sound's object is destroyed.
     /// </summary>
     private IEnumerator decreaseVolume(AudioSource source)
     {
@@ -112,13 +112,13 @@ public class SoundManager : MonoBehaviour
         float decreaseAmount = source.volume / (length * 20f);
         source.volume = 0;
 
-        for (int i = 0; i < length * 40f; i++)
+        for (int i = 0; i < length * 40f && source != null; i++)
         {
             source.volume += increaseAmount;
             yield return null;
         }
 
-        for (int i = 0; i < length * 20f; i++)
+        for (int i = 0; i < length * 20f && source != null; i++)
         {
             source.volume -= decreaseAmount;
             yield return null;
@@ -203,6 +203,7 @@ public class SoundManager : MonoBehaviour
         else if (Instance != this)
         {
             GameObject.Destroy(gameObject);
+            return;
         }
 
         // Timers start at 0, so the first request plays once Time.time passes the delay.
