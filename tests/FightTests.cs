@@ -188,7 +188,7 @@ public class FightTests
 
         // Past the wall, on a cell where the room holds no tile at all.
         enemy = Host.fight(0, 0.1f, inside);
-        enemy.transform.position = room + new Vector3(-12.5f, -5.5f, 0);
+        enemy.transform.position = Host.battleRoom.transform.position + new Vector3(-12.5f, -5.5f, 0);
         Host.run("wait 2");
         Assert.Equal("st_dying", enemy.GetComponent<Animator>().state);
     }
