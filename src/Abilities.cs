@@ -79,7 +79,7 @@ public class Abilities : MonoBehaviour
                 // stays in the list.
                 try
                 {
-                    mouseDiff = (Vector2)(mousePos - dragging[i].position);
+                    mouseDiff = mousePos - dragging[i].position;
                 }
                 catch (MissingReferenceException)
                 {
@@ -153,7 +153,7 @@ public class Abilities : MonoBehaviour
                 }
                 foreach (Rigidbody2D c in dragging)
                 {
-                    Vector2 diff = (Vector2)mousePos - playerController.getPlayerPos();
+                    Vector2 diff = mousePos - playerController.getPlayerPos();
                     diff.Normalize();
                     c.velocity = diff * forceStrength / 15f;
                 }
@@ -249,7 +249,7 @@ public class Abilities : MonoBehaviour
         // Aims farther than 3 units are pulled back to 3 along the same direction.
         if (diff.magnitude > maxBlinkDist)
         {
-            adjustedPos = (diff.normalized * (float)maxBlinkDist + pos);
+            adjustedPos = (diff.normalized * maxBlinkDist + pos);
         }
         bool validBlinkPos = false;
         bool isInCorridor = false;
@@ -258,22 +258,22 @@ public class Abilities : MonoBehaviour
         // on a floor tile in a room or corridor tilemap.
         while (!validBlinkPos && safety > 0)
         {
-            foreach (Transform z in GameObject.Find("Grid").transform)
+            foreach (Transform room in GameObject.Find("Grid").transform)
             {
-                Tilemap tilemap = z.GetComponent<Tilemap>();
+                Tilemap tilemap = room.GetComponent<Tilemap>();
                 if (tilemap.GetTile<Tile>(tilemap.WorldToCell(adjustedPos)) != null && tilemap.GetTile<Tile>(tilemap.WorldToCell(adjustedPos)).name == levelInfo.getFloorTile().name)
                 {
                     validBlinkPos = true;
                     break;
                 }
-                foreach (Transform x in z)
+                foreach (Transform child in room)
                 {
-                    if (x.tag == "Corridor")
+                    if (child.tag == "Corridor")
                     {
 
 
-                        Tilemap tilemap1 = x.GetComponent<Tilemap>();
-                        if (tilemap1.GetTile<Tile>(tilemap1.WorldToCell(adjustedPos)) != null && tilemap1.GetTile<Tile>(tilemap1.WorldToCell(adjustedPos)).name == levelInfo.getFloorTile().name)
+                        Tilemap corridorTilemap = child.GetComponent<Tilemap>();
+                        if (corridorTilemap.GetTile<Tile>(corridorTilemap.WorldToCell(adjustedPos)) != null && corridorTilemap.GetTile<Tile>(corridorTilemap.WorldToCell(adjustedPos)).name == levelInfo.getFloorTile().name)
                         {
                             validBlinkPos = true;
                             isInCorridor = true;
