@@ -35,7 +35,7 @@ public class BurstTrooper : Enemy
             float randomSpread = (Random.value - 0.5f) * spreadRad * 90;
             Quaternion spread = new Quaternion();
             spread.eulerAngles = aimObject.eulerAngles + new Vector3(0, 0, randomSpread);
-            GameObject bullet = bulletPool.spawnFromPool("EnemyBullet", aimObject.position, levelInfo.getEnemyBulletSpeed(), spread);
+            bulletPool.spawnFromPool("EnemyBullet", aimObject.position, levelInfo.getEnemyBulletSpeed(), spread);
 
             GameObject blaster = Instantiate(blasterEffectPrefab, aimObject.position, aimObject.rotation);
             blaster.transform.Rotate(new Vector3(0,0,90));
