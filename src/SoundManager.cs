@@ -94,7 +94,7 @@ public class SoundManager : MonoBehaviour
         audioSource.dopplerLevel = 0f;
         audioSource.volume = volume * SAC.indVolume;
 
-        if (sound == Sound.hold) StartCoroutine(decreaseVolume(audioSource));
+        if (sound == Sound.hold) StartCoroutine(rampVolume(audioSource));
 
         audioSource.Play();
         // The object is destroyed when the clip ends, so each sound cleans itself up.
@@ -105,7 +105,7 @@ public class SoundManager : MonoBehaviour
     /// Ramps volume up over length*40 frames and down over length*20 frames; the speed depends on
     /// frame rate, not clip time, so the ramp stops once the sound's object is destroyed.
     /// </summary>
-    private IEnumerator decreaseVolume(AudioSource source)
+    private IEnumerator rampVolume(AudioSource source)
     {
         float length = source.clip.length;
         float increaseAmount = source.volume / (length * 40f);
@@ -140,7 +140,7 @@ public class SoundManager : MonoBehaviour
         audioSource.dopplerLevel = 0f;
         audioSource.volume = volume * SAC.indVolume;
 
-        if (sound == Sound.hold) StartCoroutine(decreaseVolume(audioSource));
+        if (sound == Sound.hold) StartCoroutine(rampVolume(audioSource));
 
         audioSource.Play();
         Destroy(soundGameObject, audioSource.clip.length);
