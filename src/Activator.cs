@@ -100,9 +100,9 @@ public class Activator : MonoBehaviour
 
     public Vector2[] getArea()
     {
-        Vector2 mineTopLeft = new Vector2(transform.position.x - transform.localScale.x / 2 - 1, transform.position.y + transform.localScale.y / 2 + 1);
-        Vector2 mineBotRight = new Vector2(transform.position.x + transform.localScale.x / 2 + 1, transform.position.y - transform.localScale.y / 2 - 1);
-        return new Vector2[] {mineTopLeft, mineBotRight};
+        Vector2 topLeft = new Vector2(transform.position.x - transform.localScale.x / 2 - 1, transform.position.y + transform.localScale.y / 2 + 1);
+        Vector2 botRight = new Vector2(transform.position.x + transform.localScale.x / 2 + 1, transform.position.y - transform.localScale.y / 2 - 1);
+        return new Vector2[] {topLeft, botRight};
     }
 
     /// <summary>

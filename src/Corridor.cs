@@ -71,9 +71,9 @@ public class Corridor : MonoBehaviour
 
             // A cell is walled only if it is empty both in this corridor's tilemap and in the
             // parent room's tilemap, so existing floor or walls are never overwritten.
-            Tilemap tempTiles = transform.parent.GetComponent<Tilemap>();
+            Tilemap roomTiles = transform.parent.GetComponent<Tilemap>();
             if (tiles.GetTile<Tile>(pos) != null) okay = false;
-            else if (tempTiles.GetTile<Tile>(tempTiles.WorldToCell(tiles.CellToWorld(pos))) != null) okay = false;
+            else if (roomTiles.GetTile<Tile>(roomTiles.WorldToCell(tiles.CellToWorld(pos))) != null) okay = false;
 
             if (okay)
             {

@@ -148,14 +148,14 @@ public class LevelInfo : MonoBehaviour
         GameObject[] eProj = GameObject.FindGameObjectsWithTag("EnemyProjectile");
         GameObject[] pProj = GameObject.FindGameObjectsWithTag("Projectile");
 
-        foreach(GameObject pro in eProj)
+        foreach(GameObject projectile in eProj)
         {
-            pro.GetComponent<Rigidbody2D>().velocity = pro.GetComponent<Rigidbody2D>().velocity / factor;
+            projectile.GetComponent<Rigidbody2D>().velocity = projectile.GetComponent<Rigidbody2D>().velocity / factor;
         }
 
-        foreach (GameObject cro in pProj)
+        foreach (GameObject projectile in pProj)
         {
-            cro.GetComponent<Rigidbody2D>().velocity = cro.GetComponent<Rigidbody2D>().velocity / factor;
+            projectile.GetComponent<Rigidbody2D>().velocity = projectile.GetComponent<Rigidbody2D>().velocity / factor;
         }
 
         // The restore multiplies by the same factor after the given time, so overlapping
@@ -179,14 +179,14 @@ public class LevelInfo : MonoBehaviour
         GameObject[] eProj = GameObject.FindGameObjectsWithTag("EnemyProjectile");
         GameObject[] pProj = GameObject.FindGameObjectsWithTag("Projectile");
 
-        foreach (GameObject pro in eProj)
+        foreach (GameObject projectile in eProj)
         {
-            pro.GetComponent<Rigidbody2D>().velocity = pro.GetComponent<Rigidbody2D>().velocity * factor;
+            projectile.GetComponent<Rigidbody2D>().velocity = projectile.GetComponent<Rigidbody2D>().velocity * factor;
         }
 
-        foreach (GameObject cro in pProj)
+        foreach (GameObject projectile in pProj)
         {
-            cro.GetComponent<Rigidbody2D>().velocity = cro.GetComponent<Rigidbody2D>().velocity * factor;
+            projectile.GetComponent<Rigidbody2D>().velocity = projectile.GetComponent<Rigidbody2D>().velocity * factor;
         }
     }
 

@@ -181,9 +181,9 @@ public class PlayerController : MonoBehaviour
         // The layer change and the disabled circle colliders take the player out of raycasts and
         // out of circle-collider contact until reappear restores them.
         gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
-        foreach (CircleCollider2D independentColliders in GetComponents<CircleCollider2D>())
+        foreach (CircleCollider2D circleCollider in GetComponents<CircleCollider2D>())
         {
-            independentColliders.enabled = false;
+            circleCollider.enabled = false;
         }
         Color color = spriteRenderer.color;
         color.a = 0;
@@ -201,9 +201,9 @@ public class PlayerController : MonoBehaviour
         yield return new WaitForSeconds(time);
         gameObject.SetActive(true);
         gameObject.layer = LayerMask.NameToLayer("Default");
-        foreach (CircleCollider2D independentColliders in GetComponents<CircleCollider2D>())
+        foreach (CircleCollider2D circleCollider in GetComponents<CircleCollider2D>())
         {
-            independentColliders.enabled = true;
+            circleCollider.enabled = true;
         }
         vanished = false;
         SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
