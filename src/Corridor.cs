@@ -336,8 +336,7 @@ public class Corridor : MonoBehaviour
         else pos.y += 1;
         tiles.SetTile(pos, wall);
 
-        Transform tempMinimap = transform.parent.Find("Minimap");
-        Tilemap mapTilemap = tempMinimap.GetComponent<Tilemap>();
+        Tilemap mapTilemap = transform.parent.Find("Minimap").GetComponent<Tilemap>();
         mapTilemap.SetTile(mapTilemap.WorldToCell(tiles.CellToWorld(pos)), minimapTile);
 
         foreach (Transform child in transform.parent.transform)
