@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Menu entry that applies its own texture through the scene object named "Cursor".
+/// Menu entry that applies its own texture to the kept cursor.
 /// </summary>
 public class CursorOption : MonoBehaviour
 {
@@ -10,7 +10,7 @@ public class CursorOption : MonoBehaviour
 
     void Start()
     {
-        cursorScript = GameObject.Find("Cursor").GetComponent<CursorScript>();
+        cursorScript = CursorScript.Instance;
     }
 
 

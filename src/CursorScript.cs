@@ -8,8 +8,17 @@ public class CursorScript : MonoBehaviour
     [SerializeField]
     private Texture2D cursorTexture;
 
+    public static CursorScript Instance;
+
     private void Awake() {
-        DontDestroyOnLoad(this);
+        // The first cursor is kept across loads; a later copy from a reloaded menu destroys
+        // itself.
+        if (Instance == null) {
+            Instance = this;
+            DontDestroyOnLoad(this);
+        } else if (Instance != this) {
+            Destroy(gameObject);
+        }
     }
 
     void Start()

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -44,6 +45,14 @@ public class MenuTests
         Assert.Contains("drawn arrow at (468, 648), 64 x 64", screen);
         Assert.Contains("system cursor hidden", screen);
         Assert.Contains("drawn crosshair at (468, 648)", Host.run("click Crosshair\nwait 1\nshow"));
+
+        // Back at the menu from the respawn screen, the kept cursor alone is drawn and takes the
+        // chosen texture.
+        Host.load(3);
+        Host.run("click Menu\nwait 2");
+        screen = Host.run("click Arrow\nwait 1\nshow");
+        Assert.Single(Regex.Matches(screen, "drawn "));
+        Assert.Contains("drawn arrow at (468, 648)", screen);
     }
 
     [Fact]
